@@ -8,4 +8,5 @@ public enum ConversionErrorCode
     InvalidDirection,
     InvalidDecimal,
     ValueOutOfRange,
+    MissingInput,
 }

@@ -1,7 +1,5 @@
 namespace Zenrevik.Core;
 
-public enum ConversionDirection { EdToKc, KcToEd }
-public enum ConversionErrorCode { InvalidDecimal, ValueOutOfRange, InvalidDirection, MissingInput }
 /// <summary>
 /// TareEdPer100Kc is the amount of ED that equals 100 KC.
 /// </summary>
