@@ -85,6 +85,9 @@ public static class LocalizedEditableNumberFormatter
             normalizedInteger = "0";
         }
 
+        // Leading zeros dropped before the caret no longer count in it.
+        logicalCaret -= Math.Min(Math.Max(integerDigits.Length - normalizedInteger.Length, 0), logicalCaret);
+
         var upperLimitDigits = 1_000_000_000_000m
             .ToString("0", System.Globalization.CultureInfo.InvariantCulture);
 

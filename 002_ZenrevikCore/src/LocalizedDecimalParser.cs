@@ -27,6 +27,14 @@ public static class LocalizedDecimalParser
             throw Invalid(field);
         }
 
+        // Group separators count only where they group thousands, so "1,5" in en-US is not 15.
+        var integerPart = value.Trim().Split(culture.NumberFormat.NumberDecimalSeparator)[0];
+        if (integerPart.Contains(culture.NumberFormat.NumberGroupSeparator) &&
+            integerPart != decimal.Truncate(result).ToString("#,0", culture))
+        {
+            throw Invalid(field);
+        }
+
         // Parsing accepts any number of decimals, so the two-digit and range limits are checked
         // afterwards.
         InvariantDecimal.ValidatePositiveInput(result, field);

@@ -72,6 +72,7 @@ public class CoreTests
     [InlineData("", "en-US", ConversionErrorCode.InvalidDecimal)]
     [InlineData("-5", "en-US", ConversionErrorCode.InvalidDecimal)]
     [InlineData("1,234", "pt-BR", ConversionErrorCode.InvalidDecimal)]
+    [InlineData("1,5", "en-US", ConversionErrorCode.InvalidDecimal)]
     [InlineData("0", "pt-BR", ConversionErrorCode.ValueOutOfRange)]
     public void LocalizedParserRejectsBadText(string text, string locale, ConversionErrorCode code)
     {
