@@ -61,9 +61,9 @@ public sealed class PublicConfigProvider
     /// </summary>
     private static ApiPublicConfig CreateBuiltInConfig() => new(
         "built-in",
-        "ed-kc-v1",
-        1_000_000_000_000m,
-        2,
+        ZenrevikRules.FormulaVersion,
+        ZenrevikRules.MaximumInput,
+        ZenrevikRules.MaximumFractionDigits,
         ZenrevikRules.SupportedLocales,
         MinimumDesktopVersion: null,
         MinimumWebBuild: null,

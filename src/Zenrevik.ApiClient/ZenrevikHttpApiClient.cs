@@ -57,7 +57,7 @@ public sealed class ZenrevikHttpApiClient : IZenrevikApiClient
             ToApiDirection(request.Direction),
             InvariantDecimal.Format(request.Amount),
             InvariantDecimal.Format(request.TareEdPer100Kc),
-            "ed-kc-v1");
+            ZenrevikRules.FormulaVersion);
 
         using var response = await SendAsync(
             () => _httpClient.PostAsJsonAsync("api/v1/conversions", apiRequest, JsonOptions, cancellationToken),
@@ -66,7 +66,7 @@ public sealed class ZenrevikHttpApiClient : IZenrevikApiClient
 
         // A result computed under another formula could differ from the local engine, so it is
         // refused; the hybrid service then falls back locally.
-        if (!string.Equals(dto.FormulaVersion, "ed-kc-v1", StringComparison.Ordinal))
+        if (!string.Equals(dto.FormulaVersion, ZenrevikRules.FormulaVersion, StringComparison.Ordinal))
         {
             throw new ZenrevikApiException("The Zenrevik API uses an incompatible formula version.");
         }

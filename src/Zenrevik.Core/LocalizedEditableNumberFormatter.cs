@@ -42,7 +42,7 @@ public static class LocalizedEditableNumberFormatter
             {
                 if (hasDecimalSeparator)
                 {
-                    if (fractionDigits.Length < 2)
+                    if (fractionDigits.Length < ZenrevikRules.MaximumFractionDigits)
                     {
                         fractionDigits.Append(character);
                         shouldIncreaseCaret = true;
@@ -88,7 +88,7 @@ public static class LocalizedEditableNumberFormatter
         // Leading zeros dropped before the caret no longer count in it.
         logicalCaret -= Math.Min(Math.Max(integerDigits.Length - normalizedInteger.Length, 0), logicalCaret);
 
-        var upperLimitDigits = 1_000_000_000_000m
+        var upperLimitDigits = ZenrevikRules.MaximumInput
             .ToString("0", System.Globalization.CultureInfo.InvariantCulture);
 
         var exceededMaximumIntegerLength = normalizedInteger.Length > upperLimitDigits.Length ||
