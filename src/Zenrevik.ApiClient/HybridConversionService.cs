@@ -55,7 +55,7 @@ public sealed class HybridConversionService
 
         // Compares UTC ticks on both sides, so local time-zone changes cannot shorten or extend
         // the pause.
-        if (DateTimeOffset.UtcNow.UtcDateTime.Ticks < Interlocked.Read(ref _offlineUntilUtcTicks))
+        if (DateTimeOffset.UtcNow.UtcTicks < Interlocked.Read(ref _offlineUntilUtcTicks))
         {
             return new HybridConversionResult(
                 _localEngine.Convert(request),
@@ -77,7 +77,7 @@ public sealed class HybridConversionService
             // exceptions propagate without setting a cooldown.
             Interlocked.Exchange(
                 ref _offlineUntilUtcTicks,
-                (DateTimeOffset.UtcNow + _offlineCooldown).UtcDateTime.Ticks);
+                (DateTimeOffset.UtcNow + _offlineCooldown).UtcTicks);
             return new HybridConversionResult(_localEngine.Convert(request), ConversionSource.Offline, exception.Message);
         }
     }

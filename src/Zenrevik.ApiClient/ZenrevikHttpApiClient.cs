@@ -97,11 +97,10 @@ public sealed class ZenrevikHttpApiClient : IZenrevikApiClient
             var message = problem?.Detail
                 ?? problem?.Title
                 ?? $"The Zenrevik API returned HTTP {(int)response.StatusCode}.";
-            var correlationId = problem?.CorrelationId;
             // Disposed here because the caller's using statement never receives this response once
             // the exception is thrown.
             response.Dispose();
-            throw new ZenrevikApiException(message, (int)response.StatusCode, correlationId);
+            throw new ZenrevikApiException(message, (int)response.StatusCode, problem?.CorrelationId);
         }
         catch (ZenrevikApiException)
         {

@@ -2,9 +2,7 @@ namespace Zenrevik.Core;
 
 public static class KcVoucherRules
 {
-    public static readonly IReadOnlyList<decimal> 
-        VoucherValues = 
-        [ 100m, 300m, 500m, 1000m, 3000m, 5000m, 10000m ];
+    public static readonly IReadOnlyList<decimal> VoucherValues = [100m, 300m, 500m, 1000m, 3000m, 5000m, 10000m];
 
     private static decimal SmallestVoucher => VoucherValues[0];
 
